@@ -154,7 +154,7 @@ namespace KBpGapReServer
             records.TryGetValue(ProviderName, out data);
             RecsOut = data == null ? 0 : 1;
             // Hands back the command and parameters it received.
-            OwnerData = CommandText + "|" + string.Join("|", Params);
+            OwnerData = CommandText.Trim() + "|" + string.Join("|", Params);
             return data;
         }
 
