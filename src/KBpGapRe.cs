@@ -84,8 +84,9 @@ namespace KBpGapReBD
         #region AppServer Methods
         /// <summary>
         /// Data-provider update call. Null results become DBNull for COM callers. A communication
-        /// error or timeout triggers one re-login and one retry; if the retry fails, that exception
-        /// reaches the caller as it is.
+        /// error triggers one re-login and one retry; if the retry fails, that exception reaches the
+        /// caller as it is. A timeout also renews the session, but the call is not sent again, as the
+        /// server may already have applied the update.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out
         int ErrorCount, ref object OwnerData)
@@ -117,11 +118,7 @@ namespace KBpGapReBD
             catch (System.TimeoutException tex)
             {
                 InicializaServer();
-                object datares = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (datares == null)
-                    return System.DBNull.Value;
-                else
-                    return datares;
+                throw new System.Runtime.InteropServices.COMException(tex.GetType().FullName + this.Message);
             }
             catch (System.Exception ex)
             {
@@ -536,9 +533,10 @@ namespace KBpGapReBD
             }
         }
         /// <summary>
-        /// Input must be an object[]. A communication error or timeout leads to one re-login and
-        /// the same request sent again; an error on that second attempt goes to the caller
-        /// unwrapped.
+        /// Input must be an object[]. A communication error leads to one re-login and the same
+        /// request sent again; an error on that second attempt goes to the caller unwrapped. A
+        /// timeout also renews the session, but the request is not sent again, as the server may
+        /// already have run the statement.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -564,10 +562,7 @@ namespace KBpGapReBD
             catch (System.TimeoutException tex)
             {
                 InicializaServer();
-                Object[] arrIN = (object[])(pDataIN);
-                object[] arrOut; int iRes = com.EjecutarSQL(arrIN, out arrOut, out pStError);
-                pDataOUT = arrOut;
-                return iRes;
+                throw new System.Runtime.InteropServices.COMException(tex.GetType().FullName + "  " + this.Message);
             }
             catch (System.Exception ex)
             {
@@ -609,7 +604,7 @@ namespace KBpGapReBD
             }
         }
         /// <summary>
-        /// Retried once after re-login on a communication error or timeout, like EjecutarSQL.
+        /// Retried once after re-login on a communication error or timeout, like AS_GetRecords.
         /// </summary>
         public int Progreso(object pDataIn, out object pDataOut, out string pStError)
         {

@@ -4,6 +4,7 @@ using System.Runtime.InteropServices;
 using System.ServiceModel;
 using System.Threading;
 using KBpGapReBD;
+using KBpGapReBD.ServiceReference;
 using KBpGapReServer;
 using Xunit;
 
@@ -91,6 +92,55 @@ public class KBpGapReTests : IDisposable
         server.AS_Execute("clientes", "borrar", ref parameters, ref owner);
         Assert.Equal("borrar", owner);
         Assert.Equal("id=3", server.AS_GetParams("clientes", ref owner));
+    }
+
+    /// <summary>The stand-in's service, except that the reply to an update is lost once the update is
+    /// done, as when the client times out first.</summary>
+    public class LostReplyService : KBpGapReService, IKBpGapReWCF
+    {
+        public static int Done;
+
+        object IKBpGapReWCF.AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
+        {
+            AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+            Done++;
+            OperationContext.Current.Channel.Abort();
+            return null;
+        }
+
+        int IKBpGapReWCF.EjecutarSQL(object[] pDataIN, out object[] pDataOUT, out string pStError)
+        {
+            EjecutarSQL(pDataIN, out pDataOUT, out pStError);
+            Done++;
+            OperationContext.Current.Channel.Abort();
+            return 0;
+        }
+    }
+
+    [Fact]
+    public void AnUpdateWhoseReplyIsLostIsNotSentAgain()
+    {
+        ServiceHost host = new ServiceHost(typeof(LostReplyService));
+        host.AddServiceEndpoint(typeof(IKBpGapReWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:8735/" + Name);
+        host.Open();
+        try
+        {
+            KBpGapRe server = new KBpGapRe();
+            server.Set_Appserver("localhost:8735", Name);
+            object owner = null, dataOut;
+            int errors;
+            string error;
+            Assert.Equal(0, server.ProgramLogin(new object[] { "demo", "demo123" }, out dataOut, out error));
+            Assert.Contains("ingrese nuevamente", Assert.Throws<COMException>(() => server.AS_ApplyUpdates("clientes", "Ana", 0, out errors, ref owner)).Message);
+            Assert.Equal(1, LostReplyService.Done);
+            Assert.Contains("ingrese nuevamente", Assert.Throws<COMException>(() => server.EjecutarSQL(new object[] { "update t set a = 1" }, out dataOut, out error)).Message);
+            Assert.Equal(2, LostReplyService.Done);
+            server.Dispose();
+        }
+        finally
+        {
+            host.Close();
+        }
     }
 
     [Fact]
@@ -189,7 +239,8 @@ public class KBpGapReTests : IDisposable
         KBpGapRe server = Connect();
         object dataOut = null;
         string error;
-        IdleOut(() => Assert.Equal(0, server.EjecutarSQL(new object[] { "select 1" }, out dataOut, out error)));
+        IdleOut(() => Assert.Contains("ingrese nuevamente", Assert.Throws<COMException>(() => server.EjecutarSQL(new object[] { "select 1" }, out dataOut, out error)).Message));
+        Assert.Equal(0, server.EjecutarSQL(new object[] { "select 1" }, out dataOut, out error));
         Assert.Equal(new object[] { "demo", "select 1" }, (object[])dataOut);
 
         int errors, recs;
