@@ -66,12 +66,14 @@ namespace KBpGapReBD
 
         /// <summary>
         /// Also stores the values, so a later reconnect targets the same endpoint. The previous
-        /// channel is replaced without being closed here.
+        /// channel is aborted, so its session does not stay open.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+                ((IClientChannel)com).Abort();
             ServiceWrapper<IKBpGapReWCF> ws = new ServiceWrapper<IKBpGapReWCF>(valueA, valueB);
             com = ws.Channel;
         }
