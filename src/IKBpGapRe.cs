@@ -14,7 +14,7 @@ namespace KBpGapReBD
         /// <summary>
         /// Must be called before any other member; until then the channel field is null.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string address, string serviceName);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();

@@ -41,8 +41,8 @@ namespace KBpGapReBD
         /// Endpoint values from the last Set_Appserver call, kept so the channel can be rebuilt
         /// after a fault.
         /// </summary>
-        string g_valueA;
-        string g_valueB;
+        string g_address;
+        string g_serviceName;
 
         #region kactusAppserver
         /// <summary>
@@ -55,7 +55,7 @@ namespace KBpGapReBD
         {
             // Must run before the login: ProgramLogin goes through the channel field this call
             // replaces.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_address, g_serviceName);
             // A result of 1 is the only one treated as a rejected login; any other value lets the
             // retry go ahead.
             if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
@@ -68,13 +68,13 @@ namespace KBpGapReBD
         /// Also stores the values, so a later reconnect targets the same endpoint. The previous
         /// channel is aborted, so its session does not stay open.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string address, string serviceName)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_address = address;
+            g_serviceName = serviceName;
             if (com != null)
                 ((IClientChannel)com).Abort();
-            ServiceWrapper<IKBpGapReWCF> ws = new ServiceWrapper<IKBpGapReWCF>(valueA, valueB);
+            ServiceWrapper<IKBpGapReWCF> ws = new ServiceWrapper<IKBpGapReWCF>(address, serviceName);
             com = ws.Channel;
         }
 
