@@ -74,8 +74,7 @@ namespace KBpGapReBD
             g_serviceName = serviceName;
             if (com != null)
                 ((IClientChannel)com).Abort();
-            ServiceWrapper<IKBpGapReWCF> ws = new ServiceWrapper<IKBpGapReWCF>(address, serviceName);
-            com = ws.Channel;
+            com = new ServiceWrapper<IKBpGapReWCF>(address, serviceName).Channel;
         }
 
         void OnChannelFaulted(Object sender, EventArgs e)
@@ -490,8 +489,7 @@ namespace KBpGapReBD
             try
             {
                 Object[] arrIN = (object[])(pDataIN);
-                int iRes = com.GenerarRMT(arrIN);
-                return iRes;
+                return com.GenerarRMT(arrIN);
             }
             catch (System.ServiceModel.FaultException exf)
             {
