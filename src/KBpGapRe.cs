@@ -144,7 +144,7 @@ namespace KBpGapReBD
             if (Params is System.DBNull)
                 Params = "";
             object[] arrParams;
-            if (Params is System.Object[] && !(Params is System.DBNull))
+            if (Params is System.Object[])
                 arrParams = (System.Object[])Params;
             else
             {
